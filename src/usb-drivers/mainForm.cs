@@ -153,9 +153,15 @@ namespace USB_INSTALL_DRIVERS
             int i = -1;
             info.FileName = Directory.GetCurrentDirectory() + "\\"+dir+"\\" + installer;
             process.StartInfo = info;
-            process.Start();
-            process.WaitForExit();
-            i = process.ExitCode;
+            try
+            {
+                process.Start();
+                process.WaitForExit();
+                i = process.ExitCode;
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
             Console.WriteLine("Exit Code:" + i);
             if (i > 0)
             {

@@ -123,5 +123,14 @@ namespace USB_INSTALL_DRIVERS.Tests
             Assert.IsFalse(form.IsDisposed);
             install("btnInstallNew", _msg_sucess);
         }
+
+        [Test]
+        public void MissingInstallerShowsTheErrorAndLetsTheUserTryAgain()
+        {
+            Directory.Delete("current-drivers", true);
+            addPackages("new_drivers", "c.inf");
+            install("btnInstallCurrent", _msg_error);
+            install("btnInstallNew", _msg_sucess);
+        }
     }
 }
